@@ -1,0 +1,33 @@
+using ExcelDiffCmn.Enums;
+using ExcelDiffCmn.Models;
+using ExcelDiffTool.Extentions;
+using ExcelDiffTool.Models;
+using Microsoft.Office.Interop.Excel;
+
+namespace ExcelDiff.Models
+{
+    /// <summary>
+    /// ProjectFileModelの拡張メソッド。
+    /// </summary>
+    static class ProjectFileModelExtentions
+    {
+        /// <summary>
+        /// シートを取得。
+        /// </summary>
+        /// <param name="page">対象シート。</param>
+        /// <param name="book">対象ブック</param>
+        public static _Worksheet GetSheet( this ProjectFileModel page, Workbook book )
+        {
+            var w = book.Application;
+            if( page.AreaType == AreaType.Book ) {
+                // A whole-book area is looked up by sheet name in the workbook.
+                return book.Worksheets[page.AreaName] as _Worksheet;
+            } else {
+                // Other areas are reached with Goto, which changes the active sheet, and the
+                // active sheet is then returned.
+                w.Goto(page.AreaName);
+                return w.ActiveSheet as _Worksheet;
+            }
+        }
+    }
+}
