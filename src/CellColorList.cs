@@ -100,7 +100,7 @@ namespace ExcelDiffTool
                 appRef.EnableEvents = bEventsEnabled;
             }
 
-            var xmlDoc = target.Value[Excel.XlRangeValueDataType.xlRangeValueXMLSpreadsheet];
+            var xmlDoc = target.get_Value(Excel.XlRangeValueDataType.xlRangeValueXMLSpreadsheet);
             var doc = new XPathDocument((Stream)new MemoryStream(Encoding.UTF8.GetBytes(xmlDoc)));
 
             if (isBlankTopRow)

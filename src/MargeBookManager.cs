@@ -445,8 +445,7 @@ namespace ExcelDiffTool
             {
                 // This creates a new Excel instance by its COM class id instead of attaching to
                 // one the user has open.
-                Type type = Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
-                excel = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(type);
+                excel = new Microsoft.Office.Interop.Excel.Application();
                 // The instance is hidden and prompts are suppressed while merging.
                 // IgnoreRemoteRequests keeps files the user opens elsewhere from landing in this
                 // instance.

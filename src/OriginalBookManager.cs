@@ -1,5 +1,6 @@
 namespace ExcelDiffTool
 {
+    using ExcelDiff.Models;
     using ExcelDiffTool.Extentions;
     using ExcelDiffTool.Models;
     using System;
@@ -29,7 +30,7 @@ namespace ExcelDiffTool
         {
             var wb = this.excels.SelectMany(a => a.Workbooks.Cast<Xl.Workbook>()).Where(b => b.FullName == fileName).FirstOrDefault();
             if (wb != null) { return wb; }
-            Xl.Application app = (Xl.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            Xl.Application app = new Xl.Application();
             app.Visible = true;
             this.excels.Add(app);
             return app.Workbooks.Open(fileName);

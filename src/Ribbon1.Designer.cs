@@ -2,7 +2,7 @@ using Microsoft.Office.Tools.Ribbon;
 
 namespace ExcelDiffTool
 {
-    partial class Ribbon1
+    partial class Ribbon1 : Microsoft.Office.Tools.Ribbon.RibbonBase
     {
         /// <summary>
         /// 必要なデザイナー変数です。
@@ -452,5 +452,33 @@ namespace ExcelDiffTool
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup groupAbout;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup groupMerge;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup groupExcelDiffTool;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnEnable;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnPaneLocation;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnPaneDiff;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnFile1;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnFile2;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnFile3;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDiffView;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAllView;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveLeft;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveRight;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveDown;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveUp;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveBlockDown;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveBlockUp;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnMoveOrg;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnUndo;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnRedo;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCopyDown;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCopyUp;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCopyDownBlock;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCopyUpBlock;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu btnSave;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSaveSheet;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSaveBook;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDiff;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnExcelDiff;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnUpdateCheck;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAbout;
     }
 }

@@ -1,4 +1,3 @@
-using ExcelDiffTool.Tool;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
