@@ -170,10 +170,11 @@ namespace ExcelDiffTool
             ResultColor color = resultSheet.resultColor;
             var fromTo = color.GetFileIndexMerge();
             int fromIndex = fromTo.Item1;
-            // -1 means the result names no source file, so file index 1 is used as the source.
+            // -1 means the result names no source file (only deletions are marked), so another
+            // file than the target is used as the source.
             if (fromIndex == -1)
             {
-                fromIndex = 1;
+                fromIndex = fromTo.Item2 == 1 ? 0 : 1;
             }
             int toIndex = fromTo.Item2;
             ProjectFileModel fromModel = models[fromIndex];
@@ -246,8 +247,8 @@ namespace ExcelDiffTool
                 var noExistRows = toRangeNoExist2.GropByOrgRow();
                 // Keys are processed in ascending order so toUppperOffset holds the net shift
                 // caused by the earlier inserts and deletes. Each later key is moved by that
-                // amount.
-                foreach (var addRange in addRows.Concat(noExistRows).OrderBy(a => a.Key))
+                // amount. On the same key the delete goes first, as for columns below.
+                foreach (var addRange in noExistRows.Concat(addRows).OrderBy(a => a.Key))
                 {
                     if (addRows.Contains(addRange))
                     {

@@ -105,7 +105,7 @@ namespace ExcelDiffTool
         void ICollection<KeyValuePair<TKey, TValue>>.Add(KeyValuePair<TKey, TValue> item) { this.Add(item.Key, item.Value); }
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item) { return ((ICollection<KeyValuePair<TKey, TValue>>)this.dictionary).Contains(item); }
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) { return ((ICollection<KeyValuePair<TKey, TValue>>)this).Contains(item) && this.Remove(item.Key); }
-        void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) { this.ToList().CopyTo(array, arrayIndex); }
+        void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) { foreach (var a in this) array[arrayIndex++] = a; }
 
         object IOrderedDictionary.this[int index] { get { return this[index]; } set { this[index] = (TValue)value; } }
         void IOrderedDictionary.Insert(int index, object key, object value) { this.Insert(index, (TKey)key, (TValue)value); }
@@ -127,7 +127,7 @@ namespace ExcelDiffTool
 
         object ICollection.SyncRoot { get { return ((ICollection)this.dictionary).SyncRoot; } }
         bool ICollection.IsSynchronized { get { return false; } }
-        void ICollection.CopyTo(Array array, int index) { ((ICollection)this.ToList()).CopyTo(array, index); }
+        void ICollection.CopyTo(Array array, int index) { foreach (var a in this) array.SetValue(a, index++); }
 
         IEnumerator IEnumerable.GetEnumerator() { return this.GetEnumerator(); }
         #endregion

@@ -57,6 +57,14 @@ namespace ExcelDiffTool.Tests
             answers.Enqueue(Tuple.Create(typeof(T), (Action<Form>)(f => answer((T)f))));
         }
 
+        /// <summary>Answers the next WinForms MessageBox; the answer gets the box and its message text.</summary>
+        public void AnswerMessageBox(Action<Form, string> answer)
+        {
+            var type = typeof(MessageBox).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
+            var text = type.GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            answers.Enqueue(Tuple.Create(type, (Action<Form>)(f => answer(f, (string)text.GetValue(f)))));
+        }
+
         /// <summary>Runs on the UI thread and waits until it is idle again; fails on a dialog nobody expected.</summary>
         public T Run<T>(Func<T> action)
         {
@@ -73,8 +81,13 @@ namespace ExcelDiffTool.Tests
                 idle.Wait();
             }
             if (error != null) throw new Exception(error.Message, error);
-            Assert.Empty(unexpected.ToArray());
-            Assert.Empty(answers.ToArray());
+            // Emptied as they are checked, so that one failing test leaves nothing behind for the next.
+            var seen = unexpected.ToArray();
+            var left = answers.ToArray();
+            unexpected.Clear();
+            answers.Clear();
+            Assert.Empty(seen);
+            Assert.Empty(left);
             return result;
         }
 
@@ -102,15 +115,22 @@ namespace ExcelDiffTool.Tests
 
         public dynamic Cell(string address) => ((Excel._Worksheet)Excel.ActiveSheet).Range[address];
 
+        /// <summary>The control of type T shown in a visible task pane window, or null.</summary>
+        public T Pane<T>() where T : UserControl => Run(() => System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).SelectMany(f => f.Controls.OfType<T>()).FirstOrDefault());
+
         /// <summary>
         /// Copies the example books to a new folder, compares them with ExcelDiff.exe as a user does, and opens
         /// the result in the host.
         /// </summary>
-        public Excel.Workbook OpenResult(params string[] books)
+        public Excel.Workbook OpenResult(params string[] books) => OpenResult(null, books);
+
+        /// <summary>As above; <paramref name="change"/> gets the folder of the copies and edits them before they are compared.</summary>
+        public Excel.Workbook OpenResult(Action<string> change, params string[] books)
         {
             string dir = Path.Combine(Path.GetTempPath(), "ExcelDiffToolTests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var files = books.Select(b => { string f = Path.Combine(dir, b); File.Copy(Path.Combine(Examples, b), f); return f; }).ToList();
+            change?.Invoke(dir);
             string result = Path.Combine(dir, "result" + ++count + ".xlsx");
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExcelDiff.exe");
             using (var p = Process.Start(new ProcessStartInfo("mono", string.Join(" ", new[] { exe }.Concat(files).Concat(new[] { "/out", result }).Select(a => "\"" + a + "\""))) { UseShellExecute = false })) {

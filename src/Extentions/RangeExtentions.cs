@@ -11,11 +11,13 @@ namespace ExcelDiffTool.Extentions
 
 		public static System.Drawing.Color GetInteriorColor(this Range myRange)
 		{
-			return System.Drawing.ColorTranslator.FromWin32((int)myRange.Interior.Color);
+			// A range whose cells differ reads DBNull: no one colour, so Color.Empty.
+			return myRange.Interior.Color is double c ? System.Drawing.ColorTranslator.FromWin32((int)c) : System.Drawing.Color.Empty;
 		}
 		public static bool IsColor(this Range myRnage, System.Drawing.Color color)
 		{
-			return myRnage.Interior.Color == color.ToExcelRGB();
+			// A range whose cells differ reads DBNull, which is no colour.
+			return myRnage.Interior.Color is double c && c == color.ToExcelRGB();
 		}
 		public static Range Except2(this Range source, params Range[] target)
 		{

@@ -731,11 +731,14 @@ namespace ExcelDiffTool.Models
         }
         public Tuple<int, int> GetFileIndexMerge()
         {
+            if (!changeFlag)
+                return null;
+
             for (int i = 0;i < 3;i++)
             {
                 // The first file with any merge-marked cell gives the result: Item1 is that cell's
                 // copy source file and Item2 is the file holding it. It returns null if no cells
-                // are marked.
+                // are marked, or the sheet has no difference (no lists).
                 var result = new[] {ListAdd2[i], ListChange2[i], ListNoExist2[i]}
                     .SelectMany(a => a).FirstOrDefault();
                 if (result != null)

@@ -465,10 +465,10 @@ namespace ExcelDiffTool.Models
         private void moveCell(float x, float y)
         {
             var firstRange = resultRange.Cast<Excel.Range>().First();
-            // Same mapping as the rectangle overload, but Goto passes false, so Excel only selects
-            // the cell without scrolling it to the corner.
-            var row = (int)Math.Round(y * this.resultRange.Rows.Count) + firstRange.Row;
-            var column = (int)Math.Round(x * this.resultRange.Columns.Count) + firstRange.Column;
+            // The clicked point lies inside the cell it falls on, so the fraction is rounded down.
+            // Goto passes false, so Excel only selects the cell without scrolling it to the corner.
+            var row = (int)Math.Floor(y * this.resultRange.Rows.Count) + firstRange.Row;
+            var column = (int)Math.Floor(x * this.resultRange.Columns.Count) + firstRange.Column;
             excel.Goto(this.sheet.Cells[row, column], false);
         }
 
@@ -804,10 +804,10 @@ namespace ExcelDiffTool.Models
                 var fileIndex = activeCell.GetFileIndex(ThreeWay);
 
                 int indexDirection;
-                // The first file scans downward and the third upward. The middle file goes toward
-                // the neighbouring row that is also coloured.
+                // The first file scans downward and the last (third, or second of two) upward. The
+                // middle file goes toward the neighbouring row that is also coloured.
                 if (fileIndex == 0) indexDirection = 1;
-                else if (fileIndex == 2) indexDirection = -1;
+                else if (fileIndex == 2 || !ThreeWay) indexDirection = -1;
                 else if (!activeCell.Offset[1, 0].IsColor(Color.FromArgb(255, 255, 255)))
                     indexDirection = 1;
                 else
@@ -845,7 +845,7 @@ namespace ExcelDiffTool.Models
 
                 int indexDirection;
                 if (fileIndex == 0) indexDirection = 1;
-                else if (fileIndex == 2) indexDirection = -1;
+                else if (fileIndex == 2 || !ThreeWay) indexDirection = -1;
                 else if (!activeCell.Offset[1, 0].IsColor(Color.FromArgb(255, 255, 255)))
                     indexDirection = 1;
                 else
@@ -968,6 +968,8 @@ namespace ExcelDiffTool.Models
             // block.
             ICommand cmd = createCopyComand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[1, 0], this));
             this.undoRedo.Do(cmd);
+            // The copy marks a target file without a selection change, so the flags are refreshed here.
+            updateEnable();
         }
 
         internal void CopyUp()
@@ -976,6 +978,7 @@ namespace ExcelDiffTool.Models
 
             ICommand cmd = createCopyComand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[-1, 0], this));
             this.undoRedo.Do(cmd);
+            updateEnable();
         }
 
         private ICommand createCopyComand(ResultCell fromCell, ResultCell toCell)

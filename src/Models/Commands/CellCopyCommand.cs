@@ -48,7 +48,7 @@ namespace ExcelDiffTool.Models.Commands
             // colour and is left empty.
             if (fromRange != null)
             {
-                toColor = resultColor.GetEditColor(toRange, fromRange);
+                toColor = resultColor.GetEditColor(fromRange, toRange);
             }
             else
             {
