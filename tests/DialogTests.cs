@@ -128,6 +128,46 @@ namespace ExcelDiffTool.Tests
         }
 
         [Fact]
+        public void MergeGivesTheSameFileWhateverTheOrderOfTheCopies()
+        {
+            // Book2 loses the inserted row and its Stock column, marked in either order.
+            foreach (var cells in new[] { new[] { "B19", "E13" }, new[] { "E13", "B19" } }) {
+                var book = host.OpenResult("Book1.xlsx", "Book2.xlsx");
+                try {
+                    foreach (var cell in cells) {
+                        host.Select(cell);
+                        host.Click("btnCopyDownBlock");
+                    }
+                    var merged = Merge("btnSaveSheet");
+                    Assert.Equal("ID,Name,Price\n1,Apple,100\n2,Banana,180\n3,Cherry,300\n4,Durian,500", Text(merged.ActiveWorkbook, "Items"));
+                } finally {
+                    QuitOthers();
+                    host.Close(book);
+                }
+            }
+        }
+
+        [Fact]
+        public void MergeLeavesOutTheMissingCellsOfAMarkedRowOrColumn()
+        {
+            // Book3's Fig row lacks Stock (E25) and Book2 lacks Fig (E26): Fig is deleted, Stock is inserted.
+            foreach (var (cell, expected) in new[] {
+                ("B26", "ID,Name,Price\n1,Apple,120\n2,Banana,150\n3,Cherry,300\n4,Durian,500"),
+                ("E14", "ID,Name,Price,Stock\n1,Apple,120,12\n2,Banana,150,30\n3,Cherry,300,5\n4,Durian,500,2\n6,Fig,90,") }) {
+                var book = host.OpenResult("Book3.xlsx", "Book2.xlsx");
+                try {
+                    host.Select(cell);
+                    host.Click("btnCopyUpBlock");
+                    var merged = Merge("btnSaveSheet");
+                    Assert.Equal(expected, Text(merged.ActiveWorkbook, "Items"));
+                } finally {
+                    QuitOthers();
+                    host.Close(book);
+                }
+            }
+        }
+
+        [Fact]
         public void ReDiffComparesTheSheetAgainInPlace()
         {
             var book = host.OpenResult("Book1.xlsx", "Book2.xlsx");

@@ -244,11 +244,11 @@ namespace ExcelDiffTool.Models
         }
         public bool IsColorRow(Color color)
         {
-            return GetEntireRow().IsColor(color);
+            return GetColorRow().ToArgb() == color.ToArgb();
         }
         public bool IsColorColumn(Color color)
         {
-            return GetEntireColumn().IsColor(color);
+            return GetColorColumn().ToArgb() == color.ToArgb();
         }
         public bool IsPastable()
         {

@@ -678,6 +678,8 @@ namespace ExcelDiffTool.Models
             {
                 throw new ApplicationException();
             }
+            // The groupings at merge read runs in sheet order, as a fresh scan gives them.
+            GetListCell(target).Sort((a, b) => a.Row != b.Row ? a.Row.CompareTo(b.Row) : a.Column.CompareTo(b.Column));
 
             updateMerged(fileIndex);
         }
