@@ -168,6 +168,16 @@ namespace ExcelDiffTool.Tests
                 host.Click("btnUndo");
                 Assert.Equal("150", Values("D17"));
                 Assert.False(host.Control("btnSaveSheet").Enabled);
+
+                // An edit with the Location pane shown builds the lists anew from the sheet; the undo still takes the copy out.
+                host.Click("btnPaneLocation");
+                host.Select("D17");
+                host.Click("btnCopyDown");
+                host.Run(() => { host.Cell("A1").Value = "x"; });
+                host.Click("btnUndo");
+                Assert.Equal("180", Values("D18"));
+                Assert.False(host.Control("btnSaveSheet").Enabled);
+                host.Click("btnPaneLocation");
             } finally {
                 host.Close(book);
             }

@@ -152,6 +152,16 @@ namespace ExcelDiffTool.Models
         {
             return string.Format("{0}, {1}", Row, Column);
         }
+        //同じ結果シートの同じセルなら等しい
+        public override bool Equals(object obj)
+        {
+            var cell = obj as ResultCell;
+            return cell != null && cell.resultSheet == resultSheet && cell.Row == Row && cell.Column == Column;
+        }
+        public override int GetHashCode()
+        {
+            return Row * 16384 + Column;
+        }
 
         //ブロック単位でのCellを取得
         private ResultCell offsetBlock(int offsetRow, int offsetColumn)
