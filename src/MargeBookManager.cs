@@ -314,9 +314,9 @@ namespace ExcelDiffTool
                 //対象行列データ未検出がある場合、何もしない
                 if (fromIndex >= 0)
                 {
-                    // Only source adds or no-exists whose block row does not also occur in the
-                    // target lists are taken. Blocks already handled on the target side are not
-                    // adjusted twice.
+                    // For the rows, only source adds or no-exists whose block row does not also
+                    // occur in the target lists are taken. Blocks already handled on the target
+                    // side are not adjusted twice.
                     List<ResultCell> fromRangeAdd2 =
                         color.ListAdd[fromIndex].Where(a => !toRangeAdd2.Any(b => b.GetBlockRow() == a.GetBlockRow())).ToList();
                     List<ResultCell> fromRangeNoExist2 = color.ListNoExist[fromIndex].Where(a => !toRangeNoExist2.Any(b => b.GetBlockRow() == a.GetBlockRow())).ToList();
@@ -351,8 +351,10 @@ namespace ExcelDiffTool
                     if (toUppperOffset > 0)
                     {
                         int fromLeftOffset = 0;
-                        var fromInsertColumns = fromRangeNoExist2.GropByOrgColumnLeft();
-                        var fromDeleteColumns = fromRangeAdd2.GropByOrgColumn();
+                        // A column keeps the cells of every row, also of the rows inserted above; only
+                        // the columns that the target itself inserts or deletes are left out.
+                        var fromInsertColumns = color.ListNoExist[fromIndex].Where(a => !noExistColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GropByOrgColumnLeft();
+                        var fromDeleteColumns = color.ListAdd[fromIndex].Where(a => !addColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GropByOrgColumn();
 
                         foreach (var addRange in fromDeleteColumns.Concat(fromInsertColumns).Where(a => a.Key != 0).OrderBy(a => a.Key))
                         {

@@ -20,7 +20,7 @@ namespace ExcelDiffTool
                     WebClient client = new WebClient();
                     client.Credentials = new NetworkCredential("<user>", "<password>");
                     string recvData = new System.IO.StreamReader(client.OpenRead(url)).ReadToEnd();
-                    long serverVersion = Convert.ToInt64(getData(ref recvData, "ExcelDiffTool"));
+                    long serverVersion = long.Parse(getData(ref recvData, "ExcelDiffTool"));
                     if (serverVersion > Convert.ToInt64(packageVersion))
                     {
                         if (LibMessage.MyMessage.ShowInfoYesNo(

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace ExcelDiffTool.Tests
 {
@@ -14,6 +15,12 @@ namespace ExcelDiffTool.Tests
             Assert.Same(book, host.Ribbon.ResultBook.Book);
             Assert.True(host.Control("btnMoveRight").Enabled);
             Assert.Equal("tabExcelDiff", host.AddIn.ActiveTab.Name);
+
+            // A sheet whose A1 holds a number is no result sheet: going to it and back keeps the binding.
+            host.Run(() => { var notes = (Excel._Worksheet)book.Worksheets["Notes"]; notes.Range["A1"].Value = 5.0; notes.Activate(); });
+            host.Run(() => ((Excel._Worksheet)book.Worksheets["Items"]).Activate());
+            Assert.Same(book, host.Ribbon.ResultBook.Book);
+            Assert.True(host.Control("btnMoveRight").Enabled);
 
             host.Click("btnEnable");
             Assert.Null(host.Ribbon.ResultBook);

@@ -151,10 +151,12 @@ namespace ExcelDiffTool.Tests
         public void MergeLeavesOutTheMissingCellsOfAMarkedRowOrColumn()
         {
             // Book3's Fig row lacks Stock (E25) and Book2 lacks Fig (E26): Fig is deleted, Stock is inserted.
-            foreach (var (cell, expected) in new[] {
-                ("B26", "ID,Name,Price\n1,Apple,120\n2,Banana,150\n3,Cherry,300\n4,Durian,500"),
-                ("E14", "ID,Name,Price,Stock\n1,Apple,120,12\n2,Banana,150,30\n3,Cherry,300,5\n4,Durian,500,2\n6,Fig,90,") }) {
-                var book = host.OpenResult("Book3.xlsx", "Book2.xlsx");
+            // Book1 takes Elderberry's row only: Book2's Stock, which Book1 lacks, stays out.
+            foreach (var (first, cell, expected) in new[] {
+                ("Book3.xlsx", "B26", "ID,Name,Price\n1,Apple,120\n2,Banana,150\n3,Cherry,300\n4,Durian,500"),
+                ("Book3.xlsx", "E14", "ID,Name,Price,Stock\n1,Apple,120,12\n2,Banana,150,30\n3,Cherry,300,5\n4,Durian,500,2\n6,Fig,90,"),
+                ("Book1.xlsx", "B20", "ID,Name,Price\n1,Apple,100\n2,Banana,150\n5,Elderberry,250\n3,Cherry,300\n4,Durian,500") }) {
+                var book = host.OpenResult(first, "Book2.xlsx");
                 try {
                     host.Select(cell);
                     host.Click("btnCopyUpBlock");
@@ -187,8 +189,6 @@ namespace ExcelDiffTool.Tests
                 Assert.Same(notes, book.Worksheets["Notes"]);
                 Assert.False(host.Control("btnUndo").Enabled);
             } finally {
-                // A failure halfway leaves them off.
-                host.Run(() => host.Excel.EnableEvents = host.Excel.ScreenUpdating = host.Excel.DisplayAlerts = true);
                 host.Close(book);
             }
         }

@@ -715,82 +715,91 @@ namespace ExcelDiffTool.Models
 				excel.ScreenUpdating = false;// 描写しない
 				excel.DisplayAlerts = false;
 
-				Workbook resultBook = excel.Workbooks.Open(
-					projectModel.ResultFileName
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing
-					, System.Type.Missing);
-
-				foreach (var resultWs in resultBook.Worksheets.Cast<_Worksheet>())
+				Workbook resultBook = null;
+				try
 				{
-					// 表示されている時だけ
-					if (resultWs.Visible == XlSheetVisibility.xlSheetVisible)
+					resultBook = excel.Workbooks.Open(
+						projectModel.ResultFileName
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing
+						, System.Type.Missing);
+
+					foreach (var resultWs in resultBook.Worksheets.Cast<_Worksheet>())
 					{
-						// ターゲットシートを検索
-						var targetSheet = Book.Worksheets.Cast<_Worksheet>().Where(a => a.Name == resultWs.Name).FirstOrDefault();
-						if (targetSheet != null)
+						// 表示されている時だけ
+						if (resultWs.Visible == XlSheetVisibility.xlSheetVisible)
 						{
-							// The old sheet gets a random 8-character name so the copy can take
-							// its original name.
-							targetSheet.Name = Guid.NewGuid().ToString("N").Substring(0, 8);
-							// Copying before the renamed sheet puts the new sheet in the old tab
-							// position.
-							resultWs.Copy(targetSheet, System.Type.Missing);// 結果ブックからコピー
-							_Worksheet moveSheet = Book.Worksheets.Cast<_Worksheet>()
-								.Where(a => a.Name == targetSheet.Name)
-								.FirstOrDefault();
-							// The renamed original is then found by its temporary name and
-							// deleted.
-							if (moveSheet != null)
+							// ターゲットシートを検索
+							var targetSheet = Book.Worksheets.Cast<_Worksheet>().Where(a => a.Name == resultWs.Name).FirstOrDefault();
+							if (targetSheet != null)
 							{
-								moveSheet.DeleteRetry();
+								// The old sheet gets a random 8-character name so the copy can take
+								// its original name.
+								targetSheet.Name = Guid.NewGuid().ToString("N").Substring(0, 8);
+								// Copying before the renamed sheet puts the new sheet in the old tab
+								// position.
+								resultWs.Copy(targetSheet, System.Type.Missing);// 結果ブックからコピー
+								_Worksheet moveSheet = Book.Worksheets.Cast<_Worksheet>()
+									.Where(a => a.Name == targetSheet.Name)
+									.FirstOrDefault();
+								// The renamed original is then found by its temporary name and
+								// deleted.
+								if (moveSheet != null)
+								{
+									moveSheet.DeleteRetry();
+								}
+								// レイアウトが壊れるのでムーブしない
+
+								// タブの場所は維持
+								int index = this.resultSheets.IndexOfKey(resultWs.Name);
+
+								// Undo一旦リセット
+								this.undoRedo.CanUndoChange -= UndoRedo_CanUndoChange;
+								this.undoRedo.CanRedoChange -= UndoRedo_CanRedoChange;
+								this.undoRedo = new UndoRedoControler();
+								this.undoRedo.CanUndoChange += UndoRedo_CanUndoChange;
+								this.undoRedo.CanRedoChange += UndoRedo_CanRedoChange;
+
+								this.resultSheets.ToList().ForEach(a => a.Value.undoRedo = this.undoRedo);
+								this.CanUndo = false;
+								this.CanRedo = false;
+
+								this.resultSheets.Remove(resultWs.Name);
+
+								// A new ResultSheet wraps the copied sheet, which now holds the
+								// original name.
+								this.resultSheets.Insert(index, resultWs.Name, new ResultSheet((_Worksheet)Book.Worksheets[resultWs.Name], undoRedo, locationPanel, diffPanel));
+
+								// Re-activating rebinds events and flags to the new wrapper, since the
+								// previous one referred to the deleted sheet.
+								this.SetSheet((_Worksheet)Book.Worksheets[resultWs.Name]);
 							}
-							// レイアウトが壊れるのでムーブしない
-
-							// タブの場所は維持
-							int index = this.resultSheets.IndexOfKey(resultWs.Name);
-
-							// Undo一旦リセット
-							this.undoRedo.CanUndoChange -= UndoRedo_CanUndoChange;
-							this.undoRedo.CanRedoChange -= UndoRedo_CanRedoChange;
-							this.undoRedo = new UndoRedoControler();
-							this.undoRedo.CanUndoChange += UndoRedo_CanUndoChange;
-							this.undoRedo.CanRedoChange += UndoRedo_CanRedoChange;
-
-							this.resultSheets.ToList().ForEach(a => a.Value.undoRedo = this.undoRedo);
-							this.CanUndo = false;
-							this.CanRedo = false;
-
-							this.resultSheets.Remove(resultWs.Name);
-
-							// A new ResultSheet wraps the copied sheet, which now holds the
-							// original name.
-							this.resultSheets.Insert(index, resultWs.Name, new ResultSheet((_Worksheet)Book.Worksheets[resultWs.Name], undoRedo, locationPanel, diffPanel));
-
-							// Re-activating rebinds events and flags to the new wrapper, since the
-							// previous one referred to the deleted sheet.
-							this.SetSheet((_Worksheet)Book.Worksheets[resultWs.Name]);
 						}
 					}
 				}
-				// Display settings and the temp file are restored only on this path; an exception
-				// earlier leaves events and redraw off.
-				resultBook.Close();
-				excel.DisplayAlerts = true;
-				excel.EnableEvents = true;
-				excel.ScreenUpdating = true;
-				File.Delete(projectModel.ResultFileName);
+				finally
+				{
+					// Display settings and the temp file are restored however the swap ends.
+					if (resultBook != null)
+					{
+						resultBook.Close();
+					}
+					excel.DisplayAlerts = true;
+					excel.EnableEvents = true;
+					excel.ScreenUpdating = true;
+					File.Delete(projectModel.ResultFileName);
+				}
 			}
 		}
 

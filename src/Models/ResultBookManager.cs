@@ -38,11 +38,14 @@ namespace ExcelDiffTool.Models
 		/// </summary>
 		public void Remove(string bookName)
 		{
-			if (resultBooks.ContainsKey(bookName))
+			lock (lockObj)
 			{
-				resultBooks[bookName].Dispose();
-				resultBooks[bookName] = null;
-				resultBooks.Remove(bookName);
+				if (resultBooks.ContainsKey(bookName))
+				{
+					resultBooks[bookName].Dispose();
+					resultBooks[bookName] = null;
+					resultBooks.Remove(bookName);
+				}
 			}
 		}
 

@@ -226,11 +226,11 @@ namespace ExcelDiffTool.Models
                 {
                     var rowCount = resultRange.Rows.Count;
                     var colCount = resultRange.Columns.Count;
-                    // Sheets under 1000 in either dimension are drawn at 10 px per cell; larger
-                    // ones at 1 px per cell. For example, 50 columns by 200 rows gives a 500x2000
-                    // bitmap, while 2000 by 3000 gives 2000x3000.
-                    var resultImage = new Bitmap(colCount < 1000 || rowCount < 1000 ? colCount * 10 : colCount,
-                                                 colCount < 1000 || rowCount < 1000 ? rowCount * 10 : rowCount);
+                    // A dimension under 1000 cells is drawn at 10 px per cell; a larger one at 1 px
+                    // per cell. For example, 50 columns by 200 rows gives a 500x2000 bitmap, 50 by
+                    // 3000 gives 500x3000, and 2000 by 3000 gives 2000x3000.
+                    var resultImage = new Bitmap(colCount < 1000 ? colCount * 10 : colCount,
+                                                 rowCount < 1000 ? rowCount * 10 : rowCount);
                     var cellWidth = (float)resultImage.Width / colCount;
                     var cellHeigh = (float)resultImage.Height / rowCount;
                     var cellWidthInt = (int)cellWidth;
@@ -319,6 +319,7 @@ namespace ExcelDiffTool.Models
                         foreach (var a in list.GroupBy(a => a.Item1).Select(a => new { Brush = a.Key, Rects = a.Select(b => b.Item2) }))
                         {
                             graphics.FillRectangles(a.Brush, a.Rects.ToArray());
+                            a.Brush.Dispose();
                         }
                         graphics.Dispose();
                     }
