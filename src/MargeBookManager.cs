@@ -80,7 +80,7 @@ namespace ExcelDiffTool
             if (openSaveFile.Any())
             {
                 MessageBox.Show(
-                    string.Format(Properties.Resources.msgFileOpend, openSaveFile.First()),
+                    string.Format(Properties.Resources.msgFileOpened, openSaveFile.First()),
                     "ExcelDiffTool",
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Warning
@@ -240,12 +240,12 @@ namespace ExcelDiffTool
 
                 //挿入・削除により元ファイルと差分を一致させる
                 Dictionary<Range, Range> pasteRanges = new Dictionary<Range, Range>();
-                int toUppperOffset = 0;
+                int toUpperOffset = 0;
                 int toLeftOffset = 0;
                 //上部挿入・左側挿入
-                var addRows = toRangeAdd2.GropByOrgRowUpper();
-                var noExistRows = toRangeNoExist2.GropByOrgRow();
-                // Keys are processed in ascending order so toUppperOffset holds the net shift
+                var addRows = toRangeAdd2.GroupByOrgRowUpper();
+                var noExistRows = toRangeNoExist2.GroupByOrgRow();
+                // Keys are processed in ascending order so toUpperOffset holds the net shift
                 // caused by the earlier inserts and deletes. Each later key is moved by that
                 // amount. On the same key the delete goes first, as for columns below.
                 foreach (var addRange in noExistRows.Concat(addRows).OrderBy(a => a.Key))
@@ -255,8 +255,8 @@ namespace ExcelDiffTool
                         // Insert just below the key row, moved by the rows already inserted or
                         // deleted. Example: key 5, offset 0, two rows gives rows 6 to 7 and the
                         // offset becomes 2. A later key 10 then starts at row 13.
-                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUppperOffset + 1, 1, addRange.Value).EntireRow;
-                        toUppperOffset += targetRange.Rows.Count;
+                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUpperOffset + 1, 1, addRange.Value).EntireRow;
+                        toUpperOffset += targetRange.Rows.Count;
                         // Keep the address before inserting. After Insert the old Range refers to
                         // the moved-down cells, and re-reading the address gives the new blank
                         // rows.
@@ -273,8 +273,8 @@ namespace ExcelDiffTool
                     {
                         // Deletes start at the key row itself, not the row below, and they reduce
                         // the offset for later keys.
-                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUppperOffset, 1, addRange.Value).EntireRow;
-                        toUppperOffset -= targetRange.Rows.Count;
+                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUpperOffset, 1, addRange.Value).EntireRow;
+                        toUpperOffset -= targetRange.Rows.Count;
                         targetRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                     }
                     else
@@ -282,8 +282,8 @@ namespace ExcelDiffTool
                         throw new ApplicationException();
                     }
                 }
-                var addColumns = toRangeAdd2.GropByOrgColumnLeft();
-                var noExistColumns = toRangeNoExist2.GropByOrgColumn();
+                var addColumns = toRangeAdd2.GroupByOrgColumnLeft();
+                var noExistColumns = toRangeNoExist2.GroupByOrgColumn();
                 foreach (var addRange in noExistColumns.Concat(addColumns).OrderBy(a => a.Key))
                 {
                     if (addColumns.Contains(addRange))
@@ -323,23 +323,23 @@ namespace ExcelDiffTool
 
                     if (toLeftOffset > 0)
                     {
-                        int fromUppperOffset = 0;
-                        var fromInsertRows = fromRangeNoExist2.GropByOrgRowUpper();
-                        var fromDeleteRows = fromRangeAdd2.GropByOrgRow();
+                        int fromUpperOffset = 0;
+                        var fromInsertRows = fromRangeNoExist2.GroupByOrgRowUpper();
+                        var fromDeleteRows = fromRangeAdd2.GroupByOrgRow();
 
                         // Key 0 groups are skipped.
                         foreach (var addRange in fromInsertRows.Concat(fromDeleteRows).Where(a => a.Key != 0).OrderBy(a => a.Key))
                         {
                             if (fromInsertRows.Contains(addRange))
                             {
-                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUppperOffset + 1, 1, addRange.Value).EntireRow;
-                                fromUppperOffset += targetRange.Rows.Count;
+                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUpperOffset + 1, 1, addRange.Value).EntireRow;
+                                fromUpperOffset += targetRange.Rows.Count;
                                 targetRange.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                             }
                             else if (fromDeleteRows.Contains(addRange))
                             {
-                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUppperOffset, 1, addRange.Value).EntireRow;
-                                fromUppperOffset -= targetRange.Rows.Count;
+                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUpperOffset, 1, addRange.Value).EntireRow;
+                                fromUpperOffset -= targetRange.Rows.Count;
                                 targetRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                             }
                             else
@@ -348,13 +348,13 @@ namespace ExcelDiffTool
                             }
                         }
                     }
-                    if (toUppperOffset > 0)
+                    if (toUpperOffset > 0)
                     {
                         int fromLeftOffset = 0;
                         // A column keeps the cells of every row, also of the rows inserted above; only
                         // the columns that the target itself inserts or deletes are left out.
-                        var fromInsertColumns = color.ListNoExist[fromIndex].Where(a => !noExistColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GropByOrgColumnLeft();
-                        var fromDeleteColumns = color.ListAdd[fromIndex].Where(a => !addColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GropByOrgColumn();
+                        var fromInsertColumns = color.ListNoExist[fromIndex].Where(a => !noExistColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GroupByOrgColumnLeft();
+                        var fromDeleteColumns = color.ListAdd[fromIndex].Where(a => !addColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GroupByOrgColumn();
 
                         foreach (var addRange in fromDeleteColumns.Concat(fromInsertColumns).Where(a => a.Key != 0).OrderBy(a => a.Key))
                         {
@@ -414,9 +414,9 @@ namespace ExcelDiffTool
             // distinct rows and columns. Example: items on rows 3,3,4 and columns 2,5 from (7,1)
             // gives rows 7 to 8, columns 1 to 2.
             Range range = sheet.Cells[row, col] as Range;
-            int rowSpane = items.Select(a => a.Row).Distinct().Count();
-            int colSpane = items.Select(a => a.Column).Distinct().Count();
-            Range rangeEnd = range.get_Offset(rowSpane - 1, colSpane - 1);
+            int rowSpan = items.Select(a => a.Row).Distinct().Count();
+            int colSpan = items.Select(a => a.Column).Distinct().Count();
+            Range rangeEnd = range.get_Offset(rowSpan - 1, colSpan - 1);
             Range rangeTarget = sheet.Range[range, rangeEnd];
             return rangeTarget;
         }

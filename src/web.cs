@@ -44,16 +44,16 @@ namespace ExcelDiffTool
 
         private static string getData(ref string recvData, string key)
         {
-            string[] dataPare = null;
+            string[] dataPair = null;
             string[] dataArray = recvData.Split('&');
             foreach (var d in dataArray)
             {
                 foreach (var vd in d.Split('\n'))
                 {
-                    dataPare = vd.Split('/');
-                    if (dataPare[0].Trim() == key)
+                    dataPair = vd.Split('/');
+                    if (dataPair[0].Trim() == key)
                     {
-                        return dataPare[1].Trim();
+                        return dataPair[1].Trim();
                     }
                 }
             }

@@ -54,12 +54,12 @@ namespace ExcelDiffTool.Tests
             m.PropertyChanged += (s, e) => names.Add(e.PropertyName);
             m.Name = "a";
             Assert.Equal(new[] { "Name" }, names);
-            m.DisablePrpertyChangedFlag = true;
+            m.DisablePropertyChangedFlag = true;
             names.Clear();
             m.Name = "b";
-            m.DisablePrpertyChangedFlag = false;
+            m.DisablePropertyChangedFlag = false;
             m.Name = "c";
-            Assert.Equal(new[] { "DisablePrpertyChangedFlag", "Name" }, names);
+            Assert.Equal(new[] { "DisablePropertyChangedFlag", "Name" }, names);
 
             m.Count = 3;
             var copy = (Model)((ICloneable)m).Clone();

@@ -217,13 +217,13 @@ namespace ExcelDiffTool.Tests
             var book = host.OpenResult("Book3.xlsx", "Book2.xlsx");
             try {
                 host.Select("B13");
-                Assert.Equal($"+|-{R.superTiNoChange}|-{R.superTiNoChange}", Flags());
+                Assert.Equal($"+|-{R.superTipNoChange}|-{R.superTipNoChange}", Flags());
                 host.Select("A5");
                 Assert.Equal($"-{R.superTipOutOfResultRange}|-{R.superTipOutOfResultRange}|-{R.superTipOutOfResultRange}", Flags());
                 host.Select("E25");
-                Assert.Equal($"-{R.superTipDel}|-|-{R.superTiDelDel}", Flags());
+                Assert.Equal($"-{R.superTipDel}|-|-{R.superTipDelDel}", Flags());
                 host.Select("E26");
-                Assert.Equal($"-{R.superTipDel}|-{R.superTiDelDel}|-", Flags());
+                Assert.Equal($"-{R.superTipDel}|-{R.superTipDelDel}|-", Flags());
             } finally {
                 host.Close(book);
             }
@@ -232,7 +232,7 @@ namespace ExcelDiffTool.Tests
             book = host.OpenResult(dir => File.Copy(Path.Combine(dir, "Book1.xlsx"), Path.Combine(dir, "Book2.xlsx"), true), "Book1.xlsx", "Book2.xlsx");
             try {
                 host.Select("B14");
-                Assert.Equal($"+|-{R.superTiNoChange}|-{R.superTiNoChange}", Flags());
+                Assert.Equal($"+|-{R.superTipNoChange}|-{R.superTipNoChange}", Flags());
             } finally {
                 host.Close(book);
             }

@@ -82,7 +82,7 @@ namespace ExcelDiffTool.Extentions
         /// コピー位置は行上辺
         /// </summary>
         /// <param name="target">対象エリア</param>
-        public static Dictionary<int, List<ResultCell>> GropByOrgRowUpper( this List<ResultCell> target)
+        public static Dictionary<int, List<ResultCell>> GroupByOrgRowUpper( this List<ResultCell> target)
         {
             var result = new Dictionary<int, List<ResultCell>>();
             if( target.Any())
@@ -116,7 +116,7 @@ namespace ExcelDiffTool.Extentions
         /// コピー位置は行下辺
         /// </summary>
         /// <param name="target">対象エリア</param>
-        public static Dictionary<int, List<ResultCell>> GropByOrgRow( this List<ResultCell> target )
+        public static Dictionary<int, List<ResultCell>> GroupByOrgRow( this List<ResultCell> target )
         {
             var result = new Dictionary<int, List<ResultCell>>();
             if( target.Any() ) {
@@ -144,7 +144,7 @@ namespace ExcelDiffTool.Extentions
         /// コピー位置は列左辺
         /// </summary>
         /// <param name="target">対象エリア</param>
-        public static Dictionary<int, List<ResultCell>> GropByOrgColumnLeft( this List<ResultCell> target )
+        public static Dictionary<int, List<ResultCell>> GroupByOrgColumnLeft( this List<ResultCell> target )
         {
             var result = new Dictionary<int, List<ResultCell>>();
             if( target.Any() ) {
@@ -173,7 +173,7 @@ namespace ExcelDiffTool.Extentions
         /// コピー位置は列右辺
         /// </summary>
         /// <param name="target">対象エリア</param>
-        public static Dictionary<int, List<ResultCell>> GropByOrgColumn( this List<ResultCell> target )
+        public static Dictionary<int, List<ResultCell>> GroupByOrgColumn( this List<ResultCell> target )
         {
             var result = new Dictionary<int, List<ResultCell>>();
             if( target.Any() ) {

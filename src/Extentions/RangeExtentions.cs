@@ -14,10 +14,10 @@ namespace ExcelDiffTool.Extentions
 			// A range whose cells differ reads DBNull: no one colour, so Color.Empty.
 			return myRange.Interior.Color is double c ? System.Drawing.ColorTranslator.FromWin32((int)c) : System.Drawing.Color.Empty;
 		}
-		public static bool IsColor(this Range myRnage, System.Drawing.Color color)
+		public static bool IsColor(this Range myRange, System.Drawing.Color color)
 		{
 			// A range whose cells differ reads DBNull, which is no colour.
-			return myRnage.Interior.Color is double c && c == color.ToExcelRGB();
+			return myRange.Interior.Color is double c && c == color.ToExcelRGB();
 		}
 		public static Range Except2(this Range source, params Range[] target)
 		{

@@ -232,9 +232,9 @@ namespace ExcelDiffTool.Models
                     var resultImage = new Bitmap(colCount < 1000 ? colCount * 10 : colCount,
                                                  rowCount < 1000 ? rowCount * 10 : rowCount);
                     var cellWidth = (float)resultImage.Width / colCount;
-                    var cellHeigh = (float)resultImage.Height / rowCount;
+                    var cellHeight = (float)resultImage.Height / rowCount;
                     var cellWidthInt = (int)cellWidth;
-                    var cellHeighInt = (int)cellHeigh;
+                    var cellHeightInt = (int)cellHeight;
                     // Cell rows and columns are absolute sheet positions, so they are shifted to
                     // the area below diffRoot. Each offset also subtracts one more for the 1-based
                     // index, so a cell at column 2 lands at x = 0.
@@ -259,7 +259,7 @@ namespace ExcelDiffTool.Models
                                 Parallel.For(0, 3, i =>
                                 {
                                     var brush = new SolidBrush(data.colors[i]);
-                                    Parallel.ForEach(data.Ranges[i],colRange => list.Enqueue(Tuple.Create(brush, new Rectangle((int)((colRange.Column - colOffset - 1) * cellWidth), (int)((colRange.Row - rowOffset - 1) * cellHeigh), cellWidthInt, cellHeighInt))));
+                                    Parallel.ForEach(data.Ranges[i],colRange => list.Enqueue(Tuple.Create(brush, new Rectangle((int)((colRange.Column - colOffset - 1) * cellWidth), (int)((colRange.Row - rowOffset - 1) * cellHeight), cellWidthInt, cellHeightInt))));
                                 });
                             });
                         }),
@@ -285,8 +285,8 @@ namespace ExcelDiffTool.Models
                                     Parallel.ForEach(data.Ranges[i],
                                         colRange => list.Enqueue(Tuple.Create(brush,
                                             new Rectangle((int)((colRange.Column - colOffset - 1) * cellWidth),
-                                                (int)((colRange.Row - rowOffset - 1) * cellHeigh), cellWidthInt,
-                                                cellHeighInt))));
+                                                (int)((colRange.Row - rowOffset - 1) * cellHeight), cellWidthInt,
+                                                cellHeightInt))));
                                 });
                             });
                         }),
@@ -304,8 +304,8 @@ namespace ExcelDiffTool.Models
                                     Parallel.ForEach(data.Ranges[i],
                                         colRange => list.Enqueue(Tuple.Create(brush,
                                             new Rectangle((int)((colRange.Column - colOffset - 1) * cellWidth),
-                                                (int)((colRange.Row - rowOffset - 1) * cellHeigh), cellWidthInt,
-                                                cellHeighInt))));
+                                                (int)((colRange.Row - rowOffset - 1) * cellHeight), cellWidthInt,
+                                                cellHeightInt))));
                                 });
                             });
                         }),

@@ -21,7 +21,7 @@ namespace ExcelDiffTool.Models
 {
     public partial class ResultSheet : INotifyPropertyChanged, IDisposable
     {
-        #region Properites
+        #region Properties
 
         private string name;
         public string Name
@@ -966,7 +966,7 @@ namespace ExcelDiffTool.Models
 
             // Copy down writes the active cell's value into the row below, the next file in the
             // block.
-            ICommand cmd = createCopyComand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[1, 0], this));
+            ICommand cmd = createCopyCommand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[1, 0], this));
             this.undoRedo.Do(cmd);
             // The copy marks a target file without a selection change, so the flags are refreshed here.
             updateEnable();
@@ -976,12 +976,12 @@ namespace ExcelDiffTool.Models
         {
             if (!CanCopyUp) return;
 
-            ICommand cmd = createCopyComand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[-1, 0], this));
+            ICommand cmd = createCopyCommand(new ResultCell(excel.ActiveCell, this), new ResultCell(excel.ActiveCell.Offset[-1, 0], this));
             this.undoRedo.Do(cmd);
             updateEnable();
         }
 
-        private ICommand createCopyComand(ResultCell fromCell, ResultCell toCell)
+        private ICommand createCopyCommand(ResultCell fromCell, ResultCell toCell)
         {
             var fromFileIndex = fromCell.GetFileIndex();
             var toFileIndex = toCell.GetFileIndex();
@@ -1036,7 +1036,7 @@ namespace ExcelDiffTool.Models
             var fromFileIndex = fromCell.GetFileIndex();
             var toFileIndex = toCell.GetFileIndex();
 
-            // The block variants take the same three paths as createCopyComand, but copy the whole
+            // The block variants take the same three paths as createCopyCommand, but copy the whole
             // coloured run instead of one cell. When the row or column is marked but neither check
             // matches, nothing is done.
             if (this.GetProjectPageModel().GetProjectPageFile(toFileIndex).IsAreaNothing)
@@ -1158,8 +1158,8 @@ namespace ExcelDiffTool.Models
                 {
                     CanCopyUp = false;
                     CanCopyDown = false;
-                    CanCopyUpReason = Resources.superTiNoChange;
-                    CanCopyDownReason = Resources.superTiNoChange;
+                    CanCopyUpReason = Resources.superTipNoChange;
+                    CanCopyDownReason = Resources.superTipNoChange;
                 }
                 else if (fileIndex == 0) // 原本
                 {
@@ -1169,7 +1169,7 @@ namespace ExcelDiffTool.Models
                     if (isColor && nextCell.IsColor(resultColor.ColorNoExist))
                     {
                         CanCopyDown = false;
-                        CanCopyDownReason = Resources.superTiDelDel;
+                        CanCopyDownReason = Resources.superTipDelDel;
                     }
                     else if (margeRange == null || margeRange?.Item2 == nextFileIndex)
                     {
@@ -1186,7 +1186,7 @@ namespace ExcelDiffTool.Models
                     if (isColor && prevCell.IsColor(resultColor.ColorNoExist))
                     {
                         CanCopyUp = false;
-                        CanCopyUpReason = Resources.superTiDelDel;
+                        CanCopyUpReason = Resources.superTipDelDel;
                     }
                     else if (margeRange == null || margeRange?.Item2 == prevFileIndex)
                     {
@@ -1207,7 +1207,7 @@ namespace ExcelDiffTool.Models
                     else if (isColor && nextCell.IsColor(resultColor.ColorNoExist))
                     {
                         CanCopyDown = false;
-                        CanCopyDownReason = Resources.superTiDelDel;
+                        CanCopyDownReason = Resources.superTipDelDel;
                     }
                     else if (margeRange == null || margeRange?.Item2 == nextFileIndex)
                     {
@@ -1224,7 +1224,7 @@ namespace ExcelDiffTool.Models
                     if (isColor && prevCell.IsColor(resultColor.ColorNoExist))
                     {
                         CanCopyUp = false;
-                        CanCopyUpReason = Resources.superTiDelDel;
+                        CanCopyUpReason = Resources.superTipDelDel;
                     }
                     else if (margeRange == null || margeRange?.Item2 == prevFileIndex)
                     {

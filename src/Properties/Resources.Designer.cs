@@ -179,9 +179,9 @@ namespace ExcelDiffTool.Properties {
             }
         }
 
-        internal static string msgFileOpend {
+        internal static string msgFileOpened {
             get {
-                return ResourceManager.GetString("msgFileOpend", resourceCulture);
+                return ResourceManager.GetString("msgFileOpened", resourceCulture);
             }
         }
 
@@ -239,15 +239,15 @@ namespace ExcelDiffTool.Properties {
             }
         }
 
-        internal static string superTiDelDel {
+        internal static string superTipDelDel {
             get {
-                return ResourceManager.GetString("superTiDelDel", resourceCulture);
+                return ResourceManager.GetString("superTipDelDel", resourceCulture);
             }
         }
 
-        internal static string superTiNoChange {
+        internal static string superTipNoChange {
             get {
-                return ResourceManager.GetString("superTiNoChange", resourceCulture);
+                return ResourceManager.GetString("superTipNoChange", resourceCulture);
             }
         }
 

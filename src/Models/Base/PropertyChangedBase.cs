@@ -11,7 +11,7 @@ namespace ExcelDiffTool.Models.Base
     [Serializable]
     public class PropertyChangedBase : INotifyPropertyChanged,ICloneable
     {
-        bool _DisablePrpertyChangedFlag = false;
+        bool _DisablePropertyChangedFlag = false;
         
         /// <summary>
         /// Keeps subscribers out of binary serialization so the handlers are not serialized along
@@ -22,21 +22,21 @@ namespace ExcelDiffTool.Models.Base
         
         
         [XmlIgnore]
-        public bool DisablePrpertyChangedFlag
+        public bool DisablePropertyChangedFlag
         {
             get
             {
-                return _DisablePrpertyChangedFlag;
+                return _DisablePropertyChangedFlag;
             }
 
             set
             {
-                if(_DisablePrpertyChangedFlag != value)
+                if(_DisablePropertyChangedFlag != value)
                 {
-                    _DisablePrpertyChangedFlag = value;
+                    _DisablePropertyChangedFlag = value;
                     // Raised before suppression takes effect when turning it on; when turning it
                     // off, it is raised after notifications are back on.
-                    OnPropertyChanged(nameof(DisablePrpertyChangedFlag));
+                    OnPropertyChanged(nameof(DisablePropertyChangedFlag));
                 }
             }
         }
@@ -46,7 +46,7 @@ namespace ExcelDiffTool.Models.Base
         /// </summary>
         public void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
-            if (_DisablePrpertyChangedFlag) return;
+            if (_DisablePropertyChangedFlag) return;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
