@@ -27,21 +27,21 @@ namespace ExcelDiffTool
 
             var doc = getXPathDocument(target);
 
-            var n = doc.CreateNavigator();
-            var nt = new XmlNamespaceManager(n.NameTable);
-            nt.AddNamespace("ss", nsSs);
-            nt.AddNamespace("html", nsHtml);
+            var navigator = doc.CreateNavigator();
+            var namespaces = new XmlNamespaceManager(navigator.NameTable);
+            namespaces.AddNamespace("ss", nsSs);
+            namespaces.AddNamespace("html", nsHtml);
 
-            var exp = n.Compile(@"/ss:Workbook/ss:Worksheet/ss:Table");
-            exp.SetContext(nt);
+            var exp = navigator.Compile(@"/ss:Workbook/ss:Worksheet/ss:Table");
+            exp.SetContext(namespaces);
 
-            foreach (var table in (n.Evaluate(exp) as XPathNodeIterator).OfType<XPathNavigator>())
+            foreach (var table in (navigator.Evaluate(exp) as XPathNodeIterator).OfType<XPathNavigator>())
             {
                 var table_nav = table;
                 int rowIndex = 1;
                 // Rows without an ss:Index attribute follow the previous row, so the counter
                 // carries over; an Index of 0 is ignored.
-                foreach (var row in table_nav.Select(@"ss:Row", nt).OfType<XPathNavigator>())
+                foreach (var row in table_nav.Select(@"ss:Row", namespaces).OfType<XPathNavigator>())
                 {
                     int rowIndexTemp;
                     if (int.TryParse(row.GetAttribute("Index", nsSs), out rowIndexTemp) && rowIndexTemp != 0)
@@ -52,7 +52,7 @@ namespace ExcelDiffTool
                     int colIndex = 1;
                     // Cells likewise count on from the last explicit ss:Index, so after Index="5"
                     // the next unindexed cell is column 6.
-                    foreach (var cell in row.Select(@"ss:Cell", nt).OfType<XPathNavigator>())
+                    foreach (var cell in row.Select(@"ss:Cell", namespaces).OfType<XPathNavigator>())
                     {
                         int colIndexTemp;
                         if (int.TryParse(cell.GetAttribute("Index", nsSs), out colIndexTemp))
@@ -63,7 +63,7 @@ namespace ExcelDiffTool
                         var styleId = cell.GetAttribute("StyleID", nsSs);
                         // The colour lives on the shared style, not the cell, so the style is
                         // looked up by ID across the whole document.
-                        var interior = n.SelectSingleNode($"//ss:Style[@ss:ID='{styleId}']", nt)?.SelectSingleNode(@"ss:Interior", nt);
+                        var interior = navigator.SelectSingleNode($"//ss:Style[@ss:ID='{styleId}']", namespaces)?.SelectSingleNode(@"ss:Interior", namespaces);
                         var color = interior?.GetAttribute("Color", nsSs);
                         // Cells whose style has no interior colour produce no result cell.
                         if (!string.IsNullOrEmpty(color))

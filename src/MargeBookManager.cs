@@ -165,8 +165,8 @@ namespace ExcelDiffTool
         /// <param name="resultSheet">比較結果シート</param>
         private void mergeSub(ResultSheet resultSheet)
         {
-            ProjectPageModel pageModels = resultSheet.GetProjectPageModel();
-            ProjectFileModel[] models = new int[] { 0, 1, 2 }.Select(a => pageModels.GetProjectPageFile(a)).ToArray();
+            ProjectPageModel pageModel = resultSheet.GetProjectPageModel();
+            ProjectFileModel[] models = new int[] { 0, 1, 2 }.Select(a => pageModel.GetProjectPageFile(a)).ToArray();
             ResultColor color = resultSheet.resultColor;
             var fromTo = color.GetFileIndexMerge();
             int fromIndex = fromTo.Item1;
@@ -248,14 +248,14 @@ namespace ExcelDiffTool
                 // Keys are processed in ascending order so toUpperOffset holds the net shift
                 // caused by the earlier inserts and deletes. Each later key is moved by that
                 // amount. On the same key the delete goes first, as for columns below.
-                foreach (var addRange in noExistRows.Concat(addRows).OrderBy(a => a.Key))
+                foreach (var group in noExistRows.Concat(addRows).OrderBy(a => a.Key))
                 {
-                    if (addRows.Contains(addRange))
+                    if (addRows.Contains(group))
                     {
                         // Insert just below the key row, moved by the rows already inserted or
                         // deleted. Example: key 5, offset 0, two rows gives rows 6 to 7 and the
                         // offset becomes 2. A later key 10 then starts at row 13.
-                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUpperOffset + 1, 1, addRange.Value).EntireRow;
+                        Range targetRange = getOrgRange(toSheet, group.Key + toUpperOffset + 1, 1, group.Value).EntireRow;
                         toUpperOffset += targetRange.Rows.Count;
                         // Keep the address before inserting. After Insert the old Range refers to
                         // the moved-down cells, and re-reading the address gives the new blank
@@ -263,17 +263,17 @@ namespace ExcelDiffTool
                         string targetAddress = targetRange.get_Address();
                         targetRange.EntireRow.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                         targetRange = toSheet.Range[targetAddress];
-                        Range sourceRange = addRange.Value.First().GetFileRange(fromIndex).GetOrgRange(fromSheet).Expand(targetRange).EntireRow;
+                        Range sourceRange = group.Value.First().GetFileRange(fromIndex).GetOrgRange(fromSheet).Expand(targetRange).EntireRow;
                         sourceRange.Select2();
                         // The paste is postponed until the source sheet has been lined up. Each
                         // target/source pair is stored here.
                         pasteRanges.Add(targetRange, sourceRange);
                     }
-                    else if (noExistRows.Contains(addRange))
+                    else if (noExistRows.Contains(group))
                     {
                         // Deletes start at the key row itself, not the row below, and they reduce
                         // the offset for later keys.
-                        Range targetRange = getOrgRange(toSheet, addRange.Key + toUpperOffset, 1, addRange.Value).EntireRow;
+                        Range targetRange = getOrgRange(toSheet, group.Key + toUpperOffset, 1, group.Value).EntireRow;
                         toUpperOffset -= targetRange.Rows.Count;
                         targetRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                     }
@@ -284,24 +284,24 @@ namespace ExcelDiffTool
                 }
                 var addColumns = toRangeAdd2.GroupByOrgColumnLeft();
                 var noExistColumns = toRangeNoExist2.GroupByOrgColumn();
-                foreach (var addRange in noExistColumns.Concat(addColumns).OrderBy(a => a.Key))
+                foreach (var group in noExistColumns.Concat(addColumns).OrderBy(a => a.Key))
                 {
-                    if (addColumns.Contains(addRange))
+                    if (addColumns.Contains(group))
                     {
                         // Same insert-below rule as for rows, using the running column offset.
-                        Range targetRange = getOrgRange(toSheet, 1, addRange.Key + toLeftOffset + 1, addRange.Value.ToArray()).EntireColumn;
+                        Range targetRange = getOrgRange(toSheet, 1, group.Key + toLeftOffset + 1, group.Value.ToArray()).EntireColumn;
                         toLeftOffset += targetRange.Columns.Count;
                         string targetAddress = targetRange.get_Address();
                         targetRange.EntireColumn.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                         targetRange = toSheet.Range[targetAddress];
-                        Range sourceRange = addRange.Value.First().GetFileRange(fromIndex).GetOrgRange(fromSheet).Expand(targetRange).EntireColumn;
+                        Range sourceRange = group.Value.First().GetFileRange(fromIndex).GetOrgRange(fromSheet).Expand(targetRange).EntireColumn;
                         pasteRanges.Add(targetRange, sourceRange);
                     }
-                    else if (noExistColumns.Contains(addRange))
+                    else if (noExistColumns.Contains(group))
                     {
                         // Column deletes start at the key column and reduce toLeftOffset for later
                         // keys.
-                        Range targetRange = getOrgRange(toSheet, 1, addRange.Key + toLeftOffset, addRange.Value).EntireColumn;
+                        Range targetRange = getOrgRange(toSheet, 1, group.Key + toLeftOffset, group.Value).EntireColumn;
                         toLeftOffset -= targetRange.Columns.Count;
                         targetRange.Delete(XlDeleteShiftDirection.xlShiftToLeft);
                     }
@@ -328,17 +328,17 @@ namespace ExcelDiffTool
                         var fromDeleteRows = fromRangeAdd2.GroupByOrgRow();
 
                         // Key 0 groups are skipped.
-                        foreach (var addRange in fromInsertRows.Concat(fromDeleteRows).Where(a => a.Key != 0).OrderBy(a => a.Key))
+                        foreach (var group in fromInsertRows.Concat(fromDeleteRows).Where(a => a.Key != 0).OrderBy(a => a.Key))
                         {
-                            if (fromInsertRows.Contains(addRange))
+                            if (fromInsertRows.Contains(group))
                             {
-                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUpperOffset + 1, 1, addRange.Value).EntireRow;
+                                Range targetRange = getOrgRange(fromSheet, group.Key + fromUpperOffset + 1, 1, group.Value).EntireRow;
                                 fromUpperOffset += targetRange.Rows.Count;
                                 targetRange.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                             }
-                            else if (fromDeleteRows.Contains(addRange))
+                            else if (fromDeleteRows.Contains(group))
                             {
-                                Range targetRange = getOrgRange(fromSheet, addRange.Key + fromUpperOffset, 1, addRange.Value).EntireRow;
+                                Range targetRange = getOrgRange(fromSheet, group.Key + fromUpperOffset, 1, group.Value).EntireRow;
                                 fromUpperOffset -= targetRange.Rows.Count;
                                 targetRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                             }
@@ -356,17 +356,17 @@ namespace ExcelDiffTool
                         var fromInsertColumns = color.ListNoExist[fromIndex].Where(a => !noExistColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GroupByOrgColumnLeft();
                         var fromDeleteColumns = color.ListAdd[fromIndex].Where(a => !addColumns.Values.Any(b => b.Any(c => c.Column == a.Column))).ToList().GroupByOrgColumn();
 
-                        foreach (var addRange in fromDeleteColumns.Concat(fromInsertColumns).Where(a => a.Key != 0).OrderBy(a => a.Key))
+                        foreach (var group in fromDeleteColumns.Concat(fromInsertColumns).Where(a => a.Key != 0).OrderBy(a => a.Key))
                         {
-                            if (fromInsertColumns.Contains(addRange))
+                            if (fromInsertColumns.Contains(group))
                             {
-                                Range targetRange = getOrgRange(fromSheet, 1, addRange.Key + fromLeftOffset + 1, addRange.Value.ToArray()).EntireColumn;
+                                Range targetRange = getOrgRange(fromSheet, 1, group.Key + fromLeftOffset + 1, group.Value.ToArray()).EntireColumn;
                                 fromLeftOffset += targetRange.Columns.Count;
                                 targetRange.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                             }
-                            else if (fromDeleteColumns.Contains(addRange))
+                            else if (fromDeleteColumns.Contains(group))
                             {
-                                Range targetRange = getOrgRange(fromSheet, 1, addRange.Key + fromLeftOffset, addRange.Value).EntireColumn;
+                                Range targetRange = getOrgRange(fromSheet, 1, group.Key + fromLeftOffset, group.Value).EntireColumn;
                                 fromLeftOffset -= targetRange.Columns.Count;
                                 targetRange.Delete(XlDeleteShiftDirection.xlShiftUp);
                             }

@@ -88,22 +88,22 @@ namespace ExcelDiffTool.Extentions
             if( target.Any())
             {
                 // A run shorter than this count is not kept.
-                var maxCount = target.First().resultSheet.resultColor.GetRowCellCount( target.First().GetFileIndex() );
+                var minCount = target.First().resultSheet.resultColor.GetRowCellCount( target.First().GetFileIndex() );
                 // Rows with a single marked cell are skipped; the remaining rows are pooled under
                 // the upper source row they copy to.
                 var groups = target.GroupBy( a => a.Row ).Where( a => a.Count() > 1 ).GroupBy( a => a.First().GetOrgRowUpper() ).Select( a => new { Key = a.Key, Items = a.SelectMany( b => b ) } );
-                foreach( var x in groups ) {
+                foreach( var group in groups ) {
                     // Column minus position is constant along a run of adjacent columns: columns
                     // 3,4,5,8 at positions 0..3 give keys 3,3,3,5, which splits them into 3..5 and
                     // 8. This assumes the pooled cells are in column order.
-                    var q = x.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Column - e.i, e => e.v ).Where( a => a.Count() >= maxCount );
-                    foreach( var s in q ) {
-                        if( result.ContainsKey( x.Key ) ) {
+                    var runs = group.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Column - e.i, e => e.v ).Where( a => a.Count() >= minCount );
+                    foreach( var run in runs ) {
+                        if( result.ContainsKey( group.Key ) ) {
                             // Several runs can share one copy position, so they are appended
                             // rather than overwriting the earlier ones.
-                            result[x.Key] = result[x.Key].Concat( s ).ToList();
+                            result[group.Key] = result[group.Key].Concat( run ).ToList();
                         } else {
-                            result.Add( x.Key, s.ToList() );
+                            result.Add( group.Key, run.ToList() );
                         }
                     }
                 }
@@ -123,15 +123,15 @@ namespace ExcelDiffTool.Extentions
                 // A row is kept only when its first cell carries a row colour; unlike the
                 // upper-edge version, no minimum run length applies.
                 var groups = target.GroupBy( a => a.Row ).Where( a=>a.First().IsColorRow(a.First().Color) ).GroupBy( a => a.First().GetOrgRow() ).Select( a => new { Key = a.Key, Items = a.SelectMany( b => b ) } );
-                foreach( var x in groups ) {
+                foreach( var group in groups ) {
                     // Same run split as above: column minus position stays constant across
                     // adjacent columns.
-                    var q = x.Items.Select((v,i) => new { v, i }).GroupBy( e => e.v.Column - e.i, e => e.v );
-                    foreach( var s in q ) {
-                        if( result.ContainsKey( x.Key ) ) {
-                            result[x.Key] = result[x.Key].Concat( s ).ToList();
+                    var runs = group.Items.Select((v,i) => new { v, i }).GroupBy( e => e.v.Column - e.i, e => e.v );
+                    foreach( var run in runs ) {
+                        if( result.ContainsKey( group.Key ) ) {
+                            result[group.Key] = result[group.Key].Concat( run ).ToList();
                         } else {
-                            result.Add( x.Key, s.ToList() );
+                            result.Add( group.Key, run.ToList() );
                         }
                     }
                 }
@@ -152,15 +152,15 @@ namespace ExcelDiffTool.Extentions
                 // file.
                 int rowOffset = target.First().resultSheet.ThreeWay ? 3 : 2;
                 var groups = target.GroupBy( a => a.Column ).Where( a => a.First().IsColorColumn( a.First().Color ) ).GroupBy( a => a.First().GetOrgColumnLeft() ).Select( a => new { Key = a.Key, Items = a.SelectMany( b => b ) } );
-                foreach( var x in groups ) {
+                foreach( var group in groups ) {
                     // Rows in a run step by the offset, so row minus position times offset is
                     // constant: rows 4,6,8 in a two-way compare give 4,4,4.
-                    var q = x.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Row - e.i * rowOffset, e => e.v );
-                    foreach( var s in q ) {
-                        if( result.ContainsKey( x.Key ) ) {
-                            result[x.Key] = result[x.Key].Concat( s ).ToList();
+                    var runs = group.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Row - e.i * rowOffset, e => e.v );
+                    foreach( var run in runs ) {
+                        if( result.ContainsKey( group.Key ) ) {
+                            result[group.Key] = result[group.Key].Concat( run ).ToList();
                         } else {
-                            result.Add( x.Key, s.ToList() );
+                            result.Add( group.Key, run.ToList() );
                         }
                     }
                 }
@@ -179,17 +179,17 @@ namespace ExcelDiffTool.Extentions
             if( target.Any() ) {
                 int rowOffset = target.First().resultSheet.ThreeWay ? 3 : 2;
                 // Column runs shorter than this count are dropped.
-                var maxCount = target.First().resultSheet.resultColor.GetColumnCellCount( target.First().GetFileIndex() );
+                var minCount = target.First().resultSheet.resultColor.GetColumnCellCount( target.First().GetFileIndex() );
                 // Columns with a single marked cell are skipped before being pooled by their
                 // right-side copy column.
                 var groups = target.GroupBy( a => a.Column ).Where( a => a.Count() > 1 ).GroupBy( a => a.First().GetOrgColumn() ).Select( a => new { Key = a.Key, Items = a.SelectMany( b => b ) } );
-                foreach( var x in groups ) {
-                    var q = x.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Row - e.i * rowOffset, e => e.v ).Where( a => a.Count()>=maxCount );
-                    foreach( var s in q ) {
-                        if( result.ContainsKey( x.Key ) ) {
-                            result[x.Key] = result[x.Key].Concat( s ).ToList();
+                foreach( var group in groups ) {
+                    var runs = group.Items.Select( ( v, i ) => new { v, i } ).GroupBy( e => e.v.Row - e.i * rowOffset, e => e.v ).Where( a => a.Count()>=minCount );
+                    foreach( var run in runs ) {
+                        if( result.ContainsKey( group.Key ) ) {
+                            result[group.Key] = result[group.Key].Concat( run ).ToList();
                         } else {
-                            result.Add( x.Key, s.ToList() );
+                            result.Add( group.Key, run.ToList() );
                         }
                     }
                 }

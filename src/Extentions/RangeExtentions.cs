@@ -65,32 +65,32 @@ namespace ExcelDiffTool.Extentions
 
 			if (myRange.Areas.Count > 1)
 			{
-				object[,] Ret = null;
+				object[,] result = null;
 				foreach (Range target in myRange.Areas)
 				{
 					var value = target.GetObjectValue();
 
-					if (Ret == null)
+					if (result == null)
 					{
-						Ret = value;
+						result = value;
 					}
 					else
 					{
 						// Only the row count grows; the column count of the first area is kept, so
 						// later areas must not be wider.
-						var dimension1 = new[] { Ret.GetLength(0) + value.GetLength(0), Ret.GetLength(1) };
+						var dimension1 = new[] { result.GetLength(0) + value.GetLength(0), result.GetLength(1) };
 						var dimension2 = new[] { 1, 1 };
-						var NewRet = (object[,])Array.CreateInstance(typeof(object), dimension1, dimension2);
-						for (int i = 1; i <= Ret.GetLength(0); i++)
-							for (int j = 1; j <= Ret.GetLength(1); j++)
-								NewRet[i, j] = Ret[i, j];
+						var newResult = (object[,])Array.CreateInstance(typeof(object), dimension1, dimension2);
+						for (int i = 1; i <= result.GetLength(0); i++)
+							for (int j = 1; j <= result.GetLength(1); j++)
+								newResult[i, j] = result[i, j];
 						for (int i = 1; i <= value.GetLength(0); i++)
 							for (int j = 1; j <= value.GetLength(1); j++)
-								NewRet[i + Ret.GetLength(0), j] = value[i, j];
-						Ret = NewRet;
+								newResult[i + result.GetLength(0), j] = value[i, j];
+						result = newResult;
 					}
 				}
-				return Ret;
+				return result;
 			}
 			else
 			{
@@ -105,9 +105,9 @@ namespace ExcelDiffTool.Extentions
 					// 1 to match the multi-cell shape.
 					var Dimension1 = new[] { 1, 1 };
 					var Dimension2 = new[] { 1, 1 };
-					var Ret = (object[,])Array.CreateInstance(typeof(object), Dimension2, Dimension1);
-					Ret[1, 1] = myRange.Value;
-					return Ret;
+					var result = (object[,])Array.CreateInstance(typeof(object), Dimension2, Dimension1);
+					result[1, 1] = myRange.Value;
+					return result;
 				}
 			}
 		}

@@ -47,15 +47,15 @@ namespace ExcelDiffTool.Extentions
         //*****************************************************************************
         // ExcelDiffの比較結果ワークシートかに関する情報を取得する
         //*****************************************************************************
-        public static bool IsResult(this Excel._Worksheet _sheet)
+        public static bool IsResult(this Excel._Worksheet sheet)
         {
-            if(_sheet == null)
+            if(sheet == null)
             {
                 return false;
             }
 
             //結果タブの特定セルの値を取得する
-            dynamic value = _sheet.Range["A1"].Value as string;
+            dynamic value = sheet.Range["A1"].Value as string;
 
             // A1 holds the title only on result sheets. A non-string value, such as a number or an
             // empty cell, never equals either title, so the method returns false for it.
@@ -98,10 +98,10 @@ namespace ExcelDiffTool.Extentions
         //*****************************************************************************
         // ExcelDiffの比較結果ワークシートからカルチャ情報を取得する
         //*****************************************************************************
-        public static CultureInfo GetCulture(this Excel._Worksheet _sheet)
+        public static CultureInfo GetCulture(this Excel._Worksheet sheet)
         {
             //結果タブの特定セルの値を取得する
-            dynamic value = _sheet.Range["A1"].Value as string;
+            dynamic value = sheet.Range["A1"].Value as string;
 
             // The A1 title tells the language the sheet was written in, so the two checks here
             // must use the same constants as IsResult.
@@ -209,8 +209,8 @@ namespace ExcelDiffTool.Extentions
         {
             // Select works only on the active workbook, so the parent workbook is activated first.
             // Parent is cast with "as", so a parent that is not a Workbook gives null.
-            var shareWb = ws.Parent as Excel.Workbook;
-            shareWb.Activate();
+            var book = ws.Parent as Excel.Workbook;
+            book.Activate();
             ws.Select(System.Type.Missing);
         }
 

@@ -127,17 +127,17 @@ namespace ExcelDiffTool.Models
         //ForThreeWayのときは、親行を求める
         public Int32 GetOrgColumn()
         {
-            Excel.Range c = resultSheet.sheet.GetDiffRoot(resultSheet.ThreeWay);
+            Excel.Range diffRoot = resultSheet.sheet.GetDiffRoot(resultSheet.ThreeWay);
 
-            Object target = resultSheet.sheet.Cells[c.Offset[1,0].Row, Column].Value2;
+            Object target = resultSheet.sheet.Cells[diffRoot.Offset[1,0].Row, Column].Value2;
 
             if (target == null) return -1;
-            int hostIndex = GetFileIndex();
+            int fileIndex = GetFileIndex();
             // The cell under the diff root holds comma-separated column numbers, one per file,
             // indexed by GetFileIndex. If there are fewer entries than the index, this throws.
-            string[] RowHost = target.ToString().Split(',');
+            string[] columns = target.ToString().Split(',');
             int column;
-            return Int32.TryParse(RowHost[hostIndex], out column) ? column : -1;
+            return Int32.TryParse(columns[fileIndex], out column) ? column : -1;
         }
         //ファイルのインデックスを返す
         public int GetFileIndex()

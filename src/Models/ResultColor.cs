@@ -196,7 +196,7 @@ namespace ExcelDiffTool.Models
         private void updateMerged(int i)
         {
             //マージしているか
-            var IsMerged = (ListAdd2[i] != null && ListAdd2[i].Any())
+            var isMerged = (ListAdd2[i] != null && ListAdd2[i].Any())
                             || (ListChange2[i] != null && ListChange2[i].Any())
                             || (ListNoExist2[i] != null && ListNoExist2[i].Any());
             switch (i)
@@ -204,13 +204,13 @@ namespace ExcelDiffTool.Models
                 default:
                     break;
                 case 0:
-                    IsMerged1 = IsMerged;
+                    IsMerged1 = isMerged;
                     break;
                 case 1:
-                    IsMerged2 = IsMerged;
+                    IsMerged2 = isMerged;
                     break;
                 case 2:
-                    IsMerged3 = IsMerged;
+                    IsMerged3 = isMerged;
                     break;
             }
         }

@@ -522,23 +522,23 @@ namespace ExcelDiffTool.Models
         /// </summary>
         private DiffTextModel getDiffTextModel(Excel.Range target)
         {
-            var r = new DiffTextModel()
+            var model = new DiffTextModel()
             {
                 SheetName = Name,
                 ThreeWay = ThreeWay,
                 DelColor = resultColor.ColorNoExist
             };
-            // x is the target's row within its block, so Offset[-x] reaches the block's first row.
-            // For example, a target in file 3 (x = 2) reads offsets -2, -1 and 0.
-            var x = target.GetFileIndex(ThreeWay);
-            r.File1 = new DiffDataFile(target.Offset[0 - x, 0]);
-            r.File2 = new DiffDataFile(target.Offset[1 - x, 0]);
+            // fileIndex is the target's row within its block, so Offset[-fileIndex] reaches the block's first row.
+            // For example, a target in file 3 (fileIndex = 2) reads offsets -2, -1 and 0.
+            var fileIndex = target.GetFileIndex(ThreeWay);
+            model.File1 = new DiffDataFile(target.Offset[0 - fileIndex, 0]);
+            model.File2 = new DiffDataFile(target.Offset[1 - fileIndex, 0]);
             // Two-way results have only two rows per block, so File3 stays unset.
             if (ThreeWay)
             {
-                r.File3 = new DiffDataFile(target.Offset[2 - x, 0]);
+                model.File3 = new DiffDataFile(target.Offset[2 - fileIndex, 0]);
             }
-            return r;
+            return model;
         }
 
         /// <summary>
@@ -813,11 +813,11 @@ namespace ExcelDiffTool.Models
                 else
                     indexDirection = -1;
 
-                var aa = resultColor.GetCurrentRegion(activeCell, indexDirection);
+                var region = resultColor.GetCurrentRegion(activeCell, indexDirection);
 
-                excel.Union2(aa.Item1.Select(a => a.Range).ToArray());
+                excel.Union2(region.Item1.Select(a => a.Range).ToArray());
 
-                var top = aa.Item1.OrderBy(a => a.Row).FirstOrDefault();
+                var top = region.Item1.OrderBy(a => a.Row).FirstOrDefault();
 
                 // An empty coloured region leaves the selection unchanged.
                 if (top == null) return;
@@ -851,11 +851,11 @@ namespace ExcelDiffTool.Models
                 else
                     indexDirection = -1;
 
-                var aa = resultColor.GetCurrentRegion(activeCell, indexDirection);
+                var region = resultColor.GetCurrentRegion(activeCell, indexDirection);
 
                 // The lowest row of the coloured run is taken, so the search continues below the
                 // whole run.
-                var top = aa.Item1.OrderByDescending(a => a.Row).FirstOrDefault();
+                var top = region.Item1.OrderByDescending(a => a.Row).FirstOrDefault();
 
                 if (top == null) return;
 
@@ -1126,7 +1126,7 @@ namespace ExcelDiffTool.Models
                     return;
                 }
 
-                var margeRange = resultColor.GetFileIndexMerge();
+                var mergeIndex = resultColor.GetFileIndexMerge();
 
                 var fileIndex = activeCell.GetFileIndex();
                 var nextCell = activeCell.Offset(1, 0);
@@ -1171,7 +1171,7 @@ namespace ExcelDiffTool.Models
                         CanCopyDown = false;
                         CanCopyDownReason = Resources.superTipDelDel;
                     }
-                    else if (margeRange == null || margeRange?.Item2 == nextFileIndex)
+                    else if (mergeIndex == null || mergeIndex?.Item2 == nextFileIndex)
                     {
                         CanCopyDown = true;
                     }
@@ -1188,7 +1188,7 @@ namespace ExcelDiffTool.Models
                         CanCopyUp = false;
                         CanCopyUpReason = Resources.superTipDelDel;
                     }
-                    else if (margeRange == null || margeRange?.Item2 == prevFileIndex)
+                    else if (mergeIndex == null || mergeIndex?.Item2 == prevFileIndex)
                     {
                         CanCopyUp = true;
                     }
@@ -1209,7 +1209,7 @@ namespace ExcelDiffTool.Models
                         CanCopyDown = false;
                         CanCopyDownReason = Resources.superTipDelDel;
                     }
-                    else if (margeRange == null || margeRange?.Item2 == nextFileIndex)
+                    else if (mergeIndex == null || mergeIndex?.Item2 == nextFileIndex)
                     {
                         CanCopyDown = true;
                     }
@@ -1226,7 +1226,7 @@ namespace ExcelDiffTool.Models
                         CanCopyUp = false;
                         CanCopyUpReason = Resources.superTipDelDel;
                     }
-                    else if (margeRange == null || margeRange?.Item2 == prevFileIndex)
+                    else if (mergeIndex == null || mergeIndex?.Item2 == prevFileIndex)
                     {
                         CanCopyUp = true;
                     }
@@ -1246,7 +1246,7 @@ namespace ExcelDiffTool.Models
             }
         }
 
-        private void rd(object s, PropertyChangedEventArgs e)
+        private void ResultColor_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             CanSaveSheet = resultColor.IsMerged;
         }

@@ -18,15 +18,15 @@ namespace ExcelDiff.Models
         /// <param name="book">対象ブック</param>
         public static _Worksheet GetSheet( this ProjectFileModel page, Workbook book )
         {
-            var w = book.Application;
+            var app = book.Application;
             if( page.AreaType == AreaType.Book ) {
                 // A whole-book area is looked up by sheet name in the workbook.
                 return book.Worksheets[page.AreaName] as _Worksheet;
             } else {
                 // Other areas are reached with Goto, which changes the active sheet, and the
                 // active sheet is then returned.
-                w.Goto(page.AreaName);
-                return w.ActiveSheet as _Worksheet;
+                app.Goto(page.AreaName);
+                return app.ActiveSheet as _Worksheet;
             }
         }
     }

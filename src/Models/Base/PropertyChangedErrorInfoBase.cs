@@ -23,13 +23,13 @@ namespace ExcelDiffTool.Models.Base
         {
             // Every change notification triggers Validate, so subclasses only need to override
             // Validate and set or clear errors.
-            this.PropertyChanged += OpenModel_PropertyChanged;
+            this.PropertyChanged += PropertyChangedErrorInfoBase_PropertyChanged;
             // Runs in the base constructor, before any derived constructor body; a Validate
             // override sees fields not yet set by the derived constructor.
             Validate();
         }
 
-        private void OpenModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void PropertyChangedErrorInfoBase_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Validate();
         }

@@ -88,14 +88,14 @@ namespace ExcelDiffTool.Models.Commands
 
             // Rebuilds the target range from the cells, since the range may be made of several
             // separate areas.
-            excel.Range rn = application.Union2(toCells.Select(a => a.Range).ToArray());
+            excel.Range range = application.Union2(toCells.Select(a => a.Range).ToArray());
 
-            resultColor.ExceptRange(rn, toCells);
+            resultColor.ExceptRange(range, toCells);
 
             //Restore font and color from backup
             backup.Restore(true);
 
-            resultColor.ConcatRange(rn, toCells);
+            resultColor.ConcatRange(range, toCells);
 
             application.EnableEvents = true;
         }
