@@ -37,11 +37,10 @@ namespace ExcelDiffTool
 
             foreach (var table in (navigator.Evaluate(exp) as XPathNodeIterator).OfType<XPathNavigator>())
             {
-                var table_nav = table;
                 int rowIndex = 1;
                 // Rows without an ss:Index attribute follow the previous row, so the counter
                 // carries over; an Index of 0 is ignored.
-                foreach (var row in table_nav.Select(@"ss:Row", namespaces).OfType<XPathNavigator>())
+                foreach (var row in table.Select(@"ss:Row", namespaces).OfType<XPathNavigator>())
                 {
                     int rowIndexTemp;
                     if (int.TryParse(row.GetAttribute("Index", nsSs), out rowIndexTemp) && rowIndexTemp != 0)
@@ -101,7 +100,7 @@ namespace ExcelDiffTool
             }
 
             var xmlDoc = target.get_Value(Excel.XlRangeValueDataType.xlRangeValueXMLSpreadsheet);
-            var doc = new XPathDocument((Stream)new MemoryStream(Encoding.UTF8.GetBytes(xmlDoc)));
+            var doc = new XPathDocument(new MemoryStream(Encoding.UTF8.GetBytes(xmlDoc)));
 
             if (isBlankTopRow)
             {

@@ -68,7 +68,7 @@ namespace ExcelDiffTool
             {
                 // Several destination files only produce a warning. The merge still continues.
                 MessageBox.Show(
-                    string.Format(Properties.Resources.msgSaveMultiFile),
+                    Properties.Resources.msgSaveMultiFile,
                     "ExcelDiffTool",
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Warning
@@ -417,8 +417,7 @@ namespace ExcelDiffTool
             int rowSpan = items.Select(a => a.Row).Distinct().Count();
             int colSpan = items.Select(a => a.Column).Distinct().Count();
             Range rangeEnd = range.get_Offset(rowSpan - 1, colSpan - 1);
-            Range rangeTarget = sheet.Range[range, rangeEnd];
-            return rangeTarget;
+            return sheet.Range[range, rangeEnd];
         }
 
         /// <summary>

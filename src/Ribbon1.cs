@@ -433,7 +433,7 @@ namespace ExcelDiffTool
                 btnCopyUp.Enabled = ResultBook.CanCopyUp;
                 btnCopyUp.SuperTip = superTipCopyUp + "\r\n" + resultBook.CanCopyUpReason;
                 btnCopyUpBlock.Enabled = ResultBook.CanCopyUp;
-                btnCopyUpBlock.SuperTip = superTipCopyUpBlock + "\r\n" + resultBook.CanCopyUpReason; ;
+                btnCopyUpBlock.SuperTip = superTipCopyUpBlock + "\r\n" + resultBook.CanCopyUpReason;
                 btnSaveSheet.Enabled = ResultBook.CanSaveSheet;
                 btnSaveBook.Enabled = ResultBook.CanSaveBook;
                 // The save menu is usable whenever at least one of its items is.

@@ -13,7 +13,7 @@ namespace ExcelDiffTool
 
         public void BeginUpdate()
         {
-            SendMessage(this.Handle, WM_SETREDRAW, (IntPtr)0, IntPtr.Zero);
+            SendMessage(this.Handle, WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero);
         }
 
         public void EndUpdate()

@@ -103,10 +103,10 @@ namespace ExcelDiffTool.Extentions
 				{
 					// A single cell's Value is a scalar, so it is wrapped in a 1x1 array with base
 					// 1 to match the multi-cell shape.
-					var Dimension1 = new[] { 1, 1 };
-					var Dimension2 = new[] { 1, 1 };
-					var result = (object[,])Array.CreateInstance(typeof(object), Dimension2, Dimension1);
-					result[1, 1] = myRange.Value;
+					var dimension1 = new[] { 1, 1 };
+					var dimension2 = new[] { 1, 1 };
+					var result = (object[,])Array.CreateInstance(typeof(object), dimension1, dimension2);
+					result[1, 1] = currentValue;
 					return result;
 				}
 			}

@@ -55,7 +55,7 @@ namespace ExcelDiffTool.Extentions
             }
 
             //結果タブの特定セルの値を取得する
-            dynamic value = sheet.Range["A1"].Value as string;
+            string value = sheet.Range["A1"].Value as string;
 
             // A1 holds the title only on result sheets. A non-string value, such as a number or an
             // empty cell, never equals either title, so the method returns false for it.
@@ -101,7 +101,7 @@ namespace ExcelDiffTool.Extentions
         public static CultureInfo GetCulture(this Excel._Worksheet sheet)
         {
             //結果タブの特定セルの値を取得する
-            dynamic value = sheet.Range["A1"].Value as string;
+            string value = sheet.Range["A1"].Value as string;
 
             // The A1 title tells the language the sheet was written in, so the two checks here
             // must use the same constants as IsResult.
@@ -129,7 +129,7 @@ namespace ExcelDiffTool.Extentions
         {
             // (2,3) のセルが白色かどうかをチェックする。
             // 白であれば更新なしと判別する。
-            return !(sheet.Cells[2, 3] as Excel.Range).IsColor(System.Drawing.Color.FromArgb(255, 255, 255));
+            return !(sheet.Cells[2, 3] as Excel.Range).IsColor(System.Drawing.Color.White);
         }
 
         //*****************************************************************************

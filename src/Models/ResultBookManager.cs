@@ -43,7 +43,6 @@ namespace ExcelDiffTool.Models
 				if (resultBooks.ContainsKey(bookName))
 				{
 					resultBooks[bookName].Dispose();
-					resultBooks[bookName] = null;
 					resultBooks.Remove(bookName);
 				}
 			}

@@ -77,7 +77,7 @@ namespace ExcelDiffTool.Models
             // Each block takes rows+1 sheet rows, so two-way gives 2 and three-way gives 3.
             // Counting from FirstRow, position 4 in three-way gives Ceiling(4/3) = 2, which is the
             // second block, numbered from 1.
-            return (int)Math.Ceiling( ((double)(Row - resultSheet.FirstRow + 1)) / (double)(rows + 1) );
+            return (int)Math.Ceiling( (Row - resultSheet.FirstRow + 1) / (double)(rows + 1) );
         }
         //行全体をセルで取得
         public Excel.Range GetEntireRow()
@@ -169,8 +169,7 @@ namespace ExcelDiffTool.Models
             // A block offset is scaled by the rows per block, so the result stays on the same file
             // index.
             int row = offsetRow * (resultSheet.ThreeWay ? 3 : 2);
-            int column = offsetColumn;
-            return new ResultCell(resultSheet.sheet.Cells[Row + row, Column + column], resultSheet);
+            return new ResultCell(resultSheet.sheet.Cells[Row + row, Column + offsetColumn], resultSheet);
         }
         //上のRowを取得
         public int GetOrgRowUpper()
@@ -263,7 +262,7 @@ namespace ExcelDiffTool.Models
         public bool IsPastable()
         {
             //貼りつけ可能な色か確認
-            if (Range.IsColor(Color.FromArgb(255, 255, 255)))
+            if (Range.IsColor(Color.White))
                 return false;
             return true;
         }

@@ -321,7 +321,6 @@ namespace ExcelDiffTool.Models
                             graphics.FillRectangles(a.Brush, a.Rects.ToArray());
                             a.Brush.Dispose();
                         }
-                        graphics.Dispose();
                     }
                     return resultImage;
                 }

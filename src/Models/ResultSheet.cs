@@ -799,7 +799,7 @@ namespace ExcelDiffTool.Models
             // From a white cell the search starts at the cell itself. From a coloured cell it
             // first finds the coloured run the cell belongs to, then jumps to the block beyond
             // that run.
-            if (!activeCell.IsColor(Color.FromArgb(255, 255, 255)))
+            if (!activeCell.IsColor(Color.White))
             {
                 var fileIndex = activeCell.GetFileIndex(ThreeWay);
 
@@ -808,14 +808,12 @@ namespace ExcelDiffTool.Models
                 // middle file goes toward the neighbouring row that is also coloured.
                 if (fileIndex == 0) indexDirection = 1;
                 else if (fileIndex == 2 || !ThreeWay) indexDirection = -1;
-                else if (!activeCell.Offset[1, 0].IsColor(Color.FromArgb(255, 255, 255)))
+                else if (!activeCell.Offset[1, 0].IsColor(Color.White))
                     indexDirection = 1;
                 else
                     indexDirection = -1;
 
                 var region = resultColor.GetCurrentRegion(activeCell, indexDirection);
-
-                excel.Union2(region.Item1.Select(a => a.Range).ToArray());
 
                 var top = region.Item1.OrderBy(a => a.Row).FirstOrDefault();
 
@@ -839,14 +837,14 @@ namespace ExcelDiffTool.Models
             if (excel.Intersect(resultRange, activeCell) == null) return;
 
             Excel.Range target;
-            if (!activeCell.IsColor(Color.FromArgb(255, 255, 255)))
+            if (!activeCell.IsColor(Color.White))
             {
                 var fileIndex = activeCell.GetFileIndex(ThreeWay);
 
                 int indexDirection;
                 if (fileIndex == 0) indexDirection = 1;
                 else if (fileIndex == 2 || !ThreeWay) indexDirection = -1;
-                else if (!activeCell.Offset[1, 0].IsColor(Color.FromArgb(255, 255, 255)))
+                else if (!activeCell.Offset[1, 0].IsColor(Color.White))
                     indexDirection = 1;
                 else
                     indexDirection = -1;
@@ -1086,7 +1084,7 @@ namespace ExcelDiffTool.Models
         private Excel.Range getResultEntireRow(Excel.Range target)
         {
             // The row is limited to the result columns instead of the whole sheet row.
-            return this.sheet.Range[this.sheet.Cells[target.Row, firstCell.Column], this.sheet.Cells[target.Row, lastCell.Column]] as Excel.Range;
+            return this.sheet.Range[this.sheet.Cells[target.Row, firstCell.Column], this.sheet.Cells[target.Row, lastCell.Column]];
         }
 
         private Excel.Range getResultEntireColumn(Excel.Range target)

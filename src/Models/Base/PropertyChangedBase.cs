@@ -63,7 +63,7 @@ namespace ExcelDiffTool.Models.Base
                 formatter.Serialize(stream, this);
                 stream.Position = 0;
 
-                return (PropertyChangedBase)formatter.Deserialize(stream);
+                return formatter.Deserialize(stream);
             }
         }
     }

@@ -18,7 +18,6 @@ namespace ExcelDiffTool.Models.Commands
             // pair keeps the same vertical relation.
             int offset = toCell.Row - fromCell.Row;
             ResultSheet resultSheet = fromCell.resultSheet;
-            bool threeway = resultSheet.ThreeWay;
 
             //Get First and Last Cell
             excel.Range first = resultSheet.firstCell;
