@@ -162,7 +162,7 @@ namespace ExcelDiffTool.Models
                 {
                     if (changeFlag)
                     {
-                        var cols = CellColorList.GetCellColors(resultRange, resultSheet);
+                        var cells = CellColorList.GetCellColors(resultRange, resultSheet);
                         // This always runs for three indexes, even in two-way mode. Index 2 then
                         // compares against default (empty) colours, and each iteration writes only
                         // its own slot of every array.
@@ -171,16 +171,16 @@ namespace ExcelDiffTool.Models
                             // ListAdd and ListChange are split by colour alone, because each file
                             // has its own add and change colours. The no-exist colour is shared,
                             // so those lists also filter on GetFileIndex.
-                            ListAdd[i] = cols.Where(a => a.Color.ToArgb() == ColorAdd[i].ToArgb()).ToList();
-                            ListChange[i] = cols.Where(a => a.Color.ToArgb() == ColorChange[i].ToArgb()).ToList();
-                            ListNoExist[i] = cols.Where(a => a.Color.ToArgb() == ColorNoExist.ToArgb() && a.GetFileIndex() == i).ToList();
+                            ListAdd[i] = cells.Where(a => a.Color.ToArgb() == ColorAdd[i].ToArgb()).ToList();
+                            ListChange[i] = cells.Where(a => a.Color.ToArgb() == ColorChange[i].ToArgb()).ToList();
+                            ListNoExist[i] = cells.Where(a => a.Color.ToArgb() == ColorNoExist.ToArgb() && a.GetFileIndex() == i).ToList();
 
                             // The light colours are matched against every file's variant and then
                             // split by the cell's own file index. A cell lightened with another
                             // file's colour still lands in its own file's list.
-                            ListAdd2[i] = cols.Where(a => ColorAdd2.Any(b => a.Color.ToArgb() == b.ToArgb()) && a.GetFileIndex() == i).ToList();
-                            ListChange2[i] = cols.Where(a => ColorChange2.Any(b => a.Color.ToArgb() == b.ToArgb()) && a.GetFileIndex() == i).ToList();
-                            ListNoExist2[i] = cols.Where(a => a.Color.ToArgb() == ColorNoExist2.ToArgb() && a.GetFileIndex() == i).ToList();
+                            ListAdd2[i] = cells.Where(a => ColorAdd2.Any(b => a.Color.ToArgb() == b.ToArgb()) && a.GetFileIndex() == i).ToList();
+                            ListChange2[i] = cells.Where(a => ColorChange2.Any(b => a.Color.ToArgb() == b.ToArgb()) && a.GetFileIndex() == i).ToList();
+                            ListNoExist2[i] = cells.Where(a => a.Color.ToArgb() == ColorNoExist2.ToArgb() && a.GetFileIndex() == i).ToList();
 
                             updateMerged(i);
                         });
@@ -358,13 +358,13 @@ namespace ExcelDiffTool.Models
             // block position fall into the same group below.
             var addData = ListAdd.Select((a, i) => a.Select(b => new { X = b.GetBlockRow(), Y = b.Column, Index = i, V = b, Diff = "Add" })).ToArray();
             var editData = ListChange.Select((a, i) => a.Select(b => new { X = b.GetBlockRow(), Y = b.Column, Index = i, V = b, Diff = "Change" })).ToArray();
-            var deltData = ListNoExist.Select((a, i) => a.Select(b => new { X = b.GetBlockRow(), Y = b.Column, Index = i, V = b, Diff = "Del" })).ToArray();
+            var deleteData = ListNoExist.Select((a, i) => a.Select(b => new { X = b.GetBlockRow(), Y = b.Column, Index = i, V = b, Diff = "Del" })).ToArray();
 
             // A block position is kept only when files 0 and 1 are both Change, or one is Add and
             // the other Del. Any other combination is skipped. Only cells of the requested file
             // are returned from the groups that are kept.
-            foreach (var data in addData.SelectMany(a => a).Concat(editData.SelectMany(a => a)).Concat(deltData.SelectMany(a => a))
-                    .ToArray().GroupBy(a => new { X = a.Y, Y = a.X }))
+            foreach (var data in addData.SelectMany(a => a).Concat(editData.SelectMany(a => a)).Concat(deleteData.SelectMany(a => a))
+                    .ToArray().GroupBy(a => new { a.X, a.Y }))
             {
                 //双方存在しない場合スルー
                 if (data.Any(a => a.Index == 0)

@@ -276,9 +276,9 @@ namespace ExcelDiffTool.Models
 
         public ResultColor resultColor;
 
-        public ResultSheet(Excel._Worksheet _sheet, UndoRedoControler undoRedo, CustomTaskPaneLocation locationPanel, CustomTaskPaneDiff diffPanel)
+        public ResultSheet(Excel._Worksheet sheet, UndoRedoControler undoRedo, CustomTaskPaneLocation locationPanel, CustomTaskPaneDiff diffPanel)
         {
-            this.sheet = _sheet;
+            this.sheet = sheet;
             Name = this.sheet.Name;
             excel = this.sheet.Application;
             this.locationPanel = locationPanel;

@@ -14,18 +14,18 @@ namespace ExcelDiff.Models
         /// <summary>
         /// シートを取得。
         /// </summary>
-        /// <param name="page">対象シート。</param>
+        /// <param name="fileModel">対象シート。</param>
         /// <param name="book">対象ブック</param>
-        public static _Worksheet GetSheet( this ProjectFileModel page, Workbook book )
+        public static _Worksheet GetSheet( this ProjectFileModel fileModel, Workbook book )
         {
             var app = book.Application;
-            if( page.AreaType == AreaType.Book ) {
+            if( fileModel.AreaType == AreaType.Book ) {
                 // A whole-book area is looked up by sheet name in the workbook.
-                return book.Worksheets[page.AreaName] as _Worksheet;
+                return book.Worksheets[fileModel.AreaName] as _Worksheet;
             } else {
                 // Other areas are reached with Goto, which changes the active sheet, and the
                 // active sheet is then returned.
-                app.Goto(page.AreaName);
+                app.Goto(fileModel.AreaName);
                 return app.ActiveSheet as _Worksheet;
             }
         }
